@@ -14,7 +14,8 @@ namespace NetworkResponseTester
 
         private IpRange m_iprange;
 
-        public int Status { get; private set; }
+        private int _Status;
+        public int Status { get { return _Status; } }
         private int _FullStatus;
         public int FullStatus
         {
@@ -80,7 +81,7 @@ namespace NetworkResponseTester
 
             if (!ping_success)
             {
-                this.Status++;
+                Interlocked.Increment(ref _Status);
                 IpScanDone(isr);
                 return;
             }
@@ -100,7 +101,7 @@ namespace NetworkResponseTester
             string mac = NetworkHandle.GetMacFrom_arp(ip.ToString());
             isr.MacAddress = mac;
 
-            this.Status++;
+            Interlocked.Increment(ref _Status);
             IpScanDone(isr);
         }
 

@@ -9,7 +9,7 @@ namespace NetworkResponseTester
     public class Program
     {
         //queues what the scanner posts, for the main thread to run as a UI's message loop would
-        class MainThreadContext : SynchronizationContext
+        public class MainThreadContext : SynchronizationContext
         {
             public BlockingCollection<KeyValuePair<SendOrPostCallback, object>> Posted = new BlockingCollection<KeyValuePair<SendOrPostCallback, object>>();
 

@@ -39,34 +39,22 @@ public class ScanTests
         Assert.Equal(new[] { "usage: NetworkResponseTester [start-ip end-ip [threads]]" }, Run(1, "127.0.0.1"));
     }
 
-    class HoldingContext : SynchronizationContext
-    {
-        public List<KeyValuePair<SendOrPostCallback, object>> Posted = new List<KeyValuePair<SendOrPostCallback, object>>();
-
-        public override void Post(SendOrPostCallback d, object state)
-        {
-            lock (Posted)
-            {
-                Posted.Add(new KeyValuePair<SendOrPostCallback, object>(d, state));
-            }
-        }
-    }
-
     [Fact]
     public void StoppedScanRaisesNoResult()
     {
-        HoldingContext context = new HoldingContext();
+        Program.MainThreadContext context = new Program.MainThreadContext();
         SynchronizationContext.SetSynchronizationContext(context);
         IpRangeScanner scanner = new IpRangeScanner(new IpRange("127.0.0.1", "127.0.0.3"));
         int raised = 0;
         scanner.IpScanResultRecieved += isr => raised++;
         scanner.Start();
-        Assert.True(SpinWait.SpinUntil(() => { lock (context.Posted) { return context.Posted.Count > 0; } }, 10000));
+        KeyValuePair<SendOrPostCallback, object> posted = context.Posted.Take();
         scanner.Stop();
-        lock (context.Posted)
+        do
         {
-            context.Posted.ForEach(posted => posted.Key(posted.Value));
+            posted.Key(posted.Value);
         }
+        while (context.Posted.TryTake(out posted));
         Assert.Equal(0, raised);
     }
 }

@@ -26,6 +26,10 @@ namespace NetworkResponseTester
                 string infname = inf.Name;
 
                 IPInterfaceProperties properties = inf.GetIPProperties();
+                if (properties.UnicastAddresses.Count == 0)
+                {
+                    continue;
+                }
                 properties.UnicastAddresses[0].Address.ToString();
                 properties.UnicastAddresses[0].IPv4Mask.ToString();
                 int i;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using NetworkResponseTester;
@@ -20,6 +21,27 @@ public class ScanTests
     {
         string listed = string.Join("\n", Run(0));
         Assert.All(NetworkHandle.nets(), net => Assert.Contains("\t" + net.Ip + "\t", listed));
+    }
+
+    [Fact]
+    public void NoArgumentsSkipsAnUpInterfaceWithNoAddress()
+    {
+        //runs the program in a network namespace of its own, with a veth pair up: nrt0 addressed, nrt1 bare
+        Process process = new Process();
+        foreach (string arg in new[] { "-n", "sh", "-c", "ip link add nrt0 type veth peer name nrt1"
+            + " && sysctl -q -w net.ipv6.conf.nrt0.disable_ipv6=1 net.ipv6.conf.nrt1.disable_ipv6=1"
+            + " && ip addr add 10.99.0.1/24 dev nrt0 && ip link set nrt0 up && ip link set nrt1 up"
+            + " && exec dotnet \"$0\"", typeof(Program).Assembly.Location })
+        {
+            process.StartInfo.ArgumentList.Add(arg);
+        }
+        process.StartInfo.FileName = "unshare";
+        process.StartInfo.RedirectStandardOutput = true;
+        process.Start();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        Assert.Equal(0, process.ExitCode);
+        Assert.StartsWith("nrt0\t10.99.0.1\t255.255.255.0\t", output);
     }
 
     [Fact]

@@ -59,8 +59,8 @@ namespace NetworkResponseTester
             {
                 //baseexp: 3 2 1 0
                 int baseexp = ip_byte_arr.Length - index - 1;
-                int baset = ip_byte_arr[index];
-                ret += (ulong)(baset * Math.Pow(2, baseexp * 8));
+                int ip_byte = ip_byte_arr[index];
+                ret += (ulong)(ip_byte * Math.Pow(2, baseexp * 8));
             }
             return ret;
         }
@@ -82,19 +82,19 @@ namespace NetworkResponseTester
             pProcess.StartInfo.CreateNoWindow = true;
             pProcess.Start();
 
-            string rnd = pProcess.StandardOutput.ReadToEnd();
+            string arp_output = pProcess.StandardOutput.ReadToEnd();
 
             pProcess.WaitForExit();
 
             string mac = "";
 
-            if (rnd.Contains("No ARP Entries Found"))
+            if (arp_output.Contains("No ARP Entries Found"))
             {
                 mac = "N/A";
                 return mac;
             }
 
-            mac = System.Text.RegularExpressions.Regex.Match(rnd, "[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups[0].Value;
+            mac = System.Text.RegularExpressions.Regex.Match(arp_output, "[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}-[0-9a-f]{2}", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups[0].Value;
 
             return mac;
         }
@@ -103,19 +103,19 @@ namespace NetworkResponseTester
         {
             ulong mask_as_long = GetIpULong(mask);
             uint firstone = 0x80000000;
-            bool someone = false;
+            bool zero_seen = false;
             do
             {
                 if ((mask_as_long & firstone) > 0)
                 {
-                    if (someone)
+                    if (zero_seen)
                     {
                         return false;
                     }
                 }
                 else
                 {
-                    someone = true;
+                    zero_seen = true;
                 }
 
                 firstone = firstone >> 1;

@@ -26,12 +26,6 @@ namespace NetworkResponseTester
                 string infname = inf.Name;
 
                 IPInterfaceProperties properties = inf.GetIPProperties();
-                if (properties.UnicastAddresses.Count == 0)
-                {
-                    continue;
-                }
-                properties.UnicastAddresses[0].Address.ToString();
-                properties.UnicastAddresses[0].IPv4Mask.ToString();
                 int i;
                 for (i = 0; i < properties.UnicastAddresses.Count;i++)
                 {

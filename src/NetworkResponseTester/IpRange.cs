@@ -20,15 +20,10 @@ namespace NetworkResponseTester
         {
         }
 
-        //return the current ip
-        private IPAddress m_current_get() {
-            return m_current;
-        }
-
         //return the next ip
         public bool GetNextIp(out IPAddress ip)
         {
-            ip = m_current_get();
+            ip = m_current;
 
             ulong end_ip_long = NetworkHandle.GetIpULong(m_ipend);
             ulong cur_ip_long = NetworkHandle.GetIpULong(m_current);
@@ -39,8 +34,7 @@ namespace NetworkResponseTester
             }
 
             byte[] cur_ip_ba = m_current.GetAddressBytes();
-            int cur_ip_ba_len = cur_ip_ba.Length;
-            for (int i = cur_ip_ba_len - 1; i >= 0; i--)
+            for (int i = cur_ip_ba.Length - 1; i >= 0; i--)
             {
                 if (cur_ip_ba[i] == 255)
                 {

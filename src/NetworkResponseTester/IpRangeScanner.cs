@@ -28,7 +28,7 @@ namespace NetworkResponseTester
             }
         }
 
-        private System.Threading.SynchronizationContext m_synccontext;
+        private SynchronizationContext m_synccontext;
 
         public IpRangeScanner(IpRange iprange)
         {
@@ -89,8 +89,7 @@ namespace NetworkResponseTester
             //get host name from ip
             try
             {
-                IPHostEntry iphe = System.Net.Dns.GetHostEntry(ip);
-                isr.HostName = iphe.HostName;
+                isr.HostName = Dns.GetHostEntry(ip).HostName;
             }
             catch
             {
@@ -98,16 +97,14 @@ namespace NetworkResponseTester
             }
 
             //get mac address 
-            string mac = NetworkHandle.GetMacFrom_arp(ip.ToString());
-            isr.MacAddress = mac;
+            isr.MacAddress = NetworkHandle.GetMacFrom_arp(ip.ToString());
 
             Interlocked.Increment(ref _Status);
             IpScanDone(isr);
         }
 
-        void IpScanDone(object resulto)
+        void IpScanDone(IpScanResult isr)
         {
-            IpScanResult isr = (IpScanResult)resulto;
             m_synccontext.Post(IpScanDone_thisthread, isr);
         }
 
